@@ -1,6 +1,3 @@
-using WELSAVAN.Sample.Models.BinReport;
-using WELSAVAN.Sample.Models.LabReport;
-
 namespace WELSAVAN.Sample.Models.ShiftReport;
 
 /// <summary>
