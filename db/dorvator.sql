@@ -154,4 +154,110 @@ BEGIN
     ORDER BY b.Id;
 END //
 
+-- Previous and Next are the shifts just before and after the current one by start time, Last the
+-- latest shift that has started; with ShiftId null the current shift is that latest one.
+CREATE PROCEDURE GetShiftInfo(IN ShiftId INT)
+BEGIN
+    SELECT c.Id AS CurrentShiftId, c.ProductionDate AS CurrentProductionDate,
+           c.ProductionShift AS CurrentProductionShift, c.Shift AS CurrentShift, c.Crew AS CurrentCrew,
+           c.`Start` AS CurrentStart, c.`End` AS CurrentEnd,
+           p.Id AS PreviousShiftId, p.ProductionDate AS PreviousProductionDate,
+           p.ProductionShift AS PreviousProductionShift, p.Shift AS PreviousShift, p.Crew AS PreviousCrew,
+           p.`Start` AS PreviousStart, p.`End` AS PreviousEnd,
+           n.Id AS NextShiftId, n.ProductionDate AS NextProductionDate,
+           n.ProductionShift AS NextProductionShift, n.Shift AS NextShift, n.Crew AS NextCrew,
+           n.`Start` AS NextStart, n.`End` AS NextEnd,
+           l.Id AS LastShiftId, l.ProductionDate AS LastProductionDate,
+           l.ProductionShift AS LastProductionShift, l.Shift AS LastShift, l.Crew AS LastCrew,
+           l.`Start` AS LastStart, l.`End` AS LastEnd
+    FROM Shifts c
+    LEFT JOIN Shifts p ON p.Id = (SELECT x.Id FROM Shifts x WHERE x.`Start` < c.`Start` ORDER BY x.`Start` DESC LIMIT 1)
+    LEFT JOIN Shifts n ON n.Id = (SELECT x.Id FROM Shifts x WHERE x.`Start` > c.`Start` ORDER BY x.`Start` LIMIT 1)
+    LEFT JOIN Shifts l ON l.Id = (SELECT x.Id FROM Shifts x WHERE x.`Start` <= UTC_TIMESTAMP() ORDER BY x.`Start` DESC LIMIT 1)
+    WHERE c.Id = COALESCE(ShiftId, l.Id);
+END //
+
+-- ProductionShift is "1" for the day shift and "2" for the night shift. Shifts are plant-wide, so
+-- AssetId does not narrow the search.
+CREATE PROCEDURE GetShiftInfoByDateAndShift(IN ProductionDate DATE, IN ProductionShift VARCHAR(10), IN AssetId INT)
+BEGIN
+    DECLARE vShiftId INT;
+    SET vShiftId = (SELECT s.Id FROM Shifts s
+                    WHERE s.ProductionDate = ProductionDate AND s.ProductionShift = ProductionShift
+                    ORDER BY s.Id LIMIT 1);
+    IF vShiftId IS NOT NULL THEN
+        CALL GetShiftInfo(vShiftId);
+    END IF;
+END //
+
+-- With AssetId given, heats, processes, sub-events and delays are those of that asset; heats
+-- flagged external are left out unless IncludeExternalHeats.
+CREATE PROCEDURE GetShiftReportData(IN ShiftId INT, IN AssetId INT, IN IncludeExternalHeats BOOL)
+BEGIN
+    DECLARE vStart DATETIME;
+    DECLARE vEnd DATETIME;
+    SET vStart = (SELECT s.`Start` FROM Shifts s WHERE s.Id = ShiftId);
+    SET vEnd = (SELECT s.`End` FROM Shifts s WHERE s.Id = ShiftId);
+
+    DROP TEMPORARY TABLE IF EXISTS ShiftHeats;
+    CREATE TEMPORARY TABLE ShiftHeats AS
+        SELECT h.* FROM Heats h
+        WHERE h.ShiftId = ShiftId
+          AND (IncludeExternalHeats OR NOT h.IsExternal)
+          AND (AssetId IS NULL OR EXISTS (SELECT 1 FROM Processes hp WHERE hp.HeatId = h.Id AND hp.AssetId = AssetId));
+
+    SELECT e.PropertyName, e.Eaf1, e.Eaf2, e.Total FROM EafSummaries e WHERE e.ShiftId = ShiftId ORDER BY e.Id;
+    SELECT c.PropertyName, c.S1, c.S2, c.S3, c.Total FROM CasSummaries c WHERE c.ShiftId = ShiftId ORDER BY c.Id;
+    SELECT q.PropertyName, q.Value FROM QualitySummaries q WHERE q.ShiftId = ShiftId ORDER BY q.Id;
+
+    SELECT p.AssetId, p.`Start`, p.`End`, h.HeatName, p.LadleName, h.GradeName
+    FROM Processes p LEFT JOIN Heats h ON h.Id = p.HeatId
+    WHERE p.`Start` < vEnd AND p.`End` > vStart
+      AND (AssetId IS NULL OR p.AssetId = AssetId)
+      AND (IncludeExternalHeats OR h.IsExternal IS NOT TRUE)
+    ORDER BY p.AssetId, p.`Start`;
+
+    SELECT se.AssetId, se.DelayId, se.EventCode, se.`Start`, se.`End`, se.Color, se.Comments, se.DelayCodeName
+    FROM SubEvents se
+    WHERE se.`Start` < vEnd AND se.`End` > vStart AND (AssetId IS NULL OR se.AssetId = AssetId)
+    ORDER BY se.AssetId, se.`Start`;
+
+    SELECT h.HeatName AS Heat, h.GradeName AS Grade, h.ProgrammedGrade, h.Ladle, h.TapTime AS EafTap, h.TTT,
+           h.PowerOn, h.TapTemp, h.TrimTemp, h.LadleOpen, h.LadleClose, h.Duration, h.Section, h.Length,
+           h.Sequence, h.LastSuperheat, h.Tons, h.Scrap
+    FROM ShiftHeats h
+    ORDER BY h.TapTime, h.Id;
+
+    SELECT h.GradeName AS Grade, h.Section, COUNT(*) AS Heats, SUM(h.Billets) AS Billets, SUM(h.Tons) AS Tons
+    FROM ShiftHeats h
+    GROUP BY h.GradeName, h.Section
+    ORDER BY h.GradeName, h.Section;
+
+    SELECT h.HeatName AS Heat, h.GradeName AS Grade, m.CompatibleGrades, m.Sample, m.Elements
+    FROM MissedChemistries m JOIN Heats h ON h.Id = m.HeatId
+    WHERE h.Id IN (SELECT sh.Id FROM ShiftHeats sh)
+    ORDER BY h.TapTime, m.Id;
+
+    SELECT d.Asset, d.`Start`, d.`End`, d.Duration, d.Category, d.Code, d.Comments
+    FROM (SELECT CASE dl.AssetId WHEN 11 THEN 'EAF 1' WHEN 12 THEN 'EAF 2' WHEN 13 THEN 'Caster' END AS Asset,
+                 dl.AssetId, dl.`Start`, dl.`End`, TIMESTAMPDIFF(SECOND, dl.`Start`, dl.`End`) AS Duration,
+                 dl.Category, dl.Code, dl.Comments,
+                 ROW_NUMBER() OVER (PARTITION BY dl.AssetId ORDER BY TIMESTAMPDIFF(SECOND, dl.`Start`, dl.`End`) DESC, dl.Id) AS Place
+          FROM Delays dl
+          WHERE dl.`Start` < vEnd AND dl.`End` > vStart AND (AssetId IS NULL OR dl.AssetId = AssetId)) d
+    WHERE d.Place <= 5
+    ORDER BY d.AssetId, d.Place;
+
+    SELECT l.Asset, l.Title, l.Content, l.Author FROM Logbook l WHERE l.ShiftId = ShiftId ORDER BY l.Id;
+
+    SELECT st.SettingName, st.Value FROM Settings st ORDER BY st.SettingName;
+
+    DROP TEMPORARY TABLE ShiftHeats;
+END //
+
+CREATE PROCEDURE GetShiftEmail(IN ShiftId INT)
+BEGIN
+    SELECT s.ShiftEmail FROM Shifts s WHERE s.Id = ShiftId;
+END //
+
 DELIMITER ;

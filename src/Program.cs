@@ -6,6 +6,7 @@ var builder = WebApplication.CreateBuilder(args);
 builder.Services.AddControllers();
 builder.Services.AddSingleton<IExecutionService>(
     new ExecutionService(builder.Configuration.GetConnectionString("DORVATOR")!));
+builder.Services.AddScoped<IShiftReportService, ShiftReportService>();
 
 QuestPDF.Settings.License = QuestPDF.Infrastructure.LicenseType.Community;
 
