@@ -67,12 +67,15 @@ internal sealed class Row : Element
 {
     public List<(bool Relative, float Size, Element Element)> Items { get; init; } = [];
 
-    private float[] Widths(float width)
+    private float[] Widths(float width) => Share(Items.Select(item => (item.Relative, item.Size)).ToList(), width);
+
+    // Constant sizes are kept; relative ones share what is left by weight. Tables size columns so too.
+    public static float[] Share(List<(bool Relative, float Size)> sizes, float width)
     {
-        var constant = Items.Where(item => !item.Relative).Sum(item => item.Size);
-        var weights = Items.Where(item => item.Relative).Sum(item => item.Size);
+        var constant = sizes.Where(size => !size.Relative).Sum(size => size.Size);
+        var weights = sizes.Where(size => size.Relative).Sum(size => size.Size);
         var free = Math.Max(0, width - constant);
-        return Items.Select(item => item.Relative ? free * item.Size / weights : item.Size).ToArray();
+        return sizes.Select(size => size.Relative ? free * size.Size / weights : size.Size).ToArray();
     }
 
     public override SKSize Measure(float width)
@@ -120,13 +123,7 @@ internal sealed class Table : Element
     public List<Element[]> HeaderRows { get; init; } = [];
     public List<Element[]> Rows { get; init; } = [];
 
-    private float[] Widths(float width)
-    {
-        var constant = Columns.Where(column => !column.Relative).Sum(column => column.Size);
-        var weights = Columns.Where(column => column.Relative).Sum(column => column.Size);
-        var free = Math.Max(0, width - constant);
-        return Columns.Select(column => column.Relative ? free * column.Size / weights : column.Size).ToArray();
-    }
+    private float[] Widths(float width) => Row.Share(Columns, width);
 
     private static float RowHeight(Element[] row, float[] widths) =>
         row.Select((cell, i) => cell.Measure(widths[i]).Height).DefaultIfEmpty(0).Max();
