@@ -39,7 +39,11 @@ namespace WELSAVAN.Sample.Services
         {
             var shiftInfo = await this.GetShiftInfo(config.ShiftId)
                 ?? throw new InvalidOperationException("No data available for this shift");
+            return this.ReadReportData(shiftInfo, config);
+        }
 
+        private ShiftReportData ReadReportData(ShiftInfo shiftInfo, ShiftReportConfig config)
+        {
             var tables = this.Execute("GetShiftReportData",
                 ("ShiftId", config.ShiftId), ("AssetId", config.AssetId), ("IncludeExternalHeats", config.IncludeExternalHeats));
 
@@ -116,13 +120,9 @@ namespace WELSAVAN.Sample.Services
 
         public async Task<bool> ValidateShiftData(int shiftId)
         {
-            if (await this.GetShiftInfo(shiftId) == null)
-            {
-                return false;
-            }
-
-            var data = await this.GetAllReportData(new ShiftReportConfig { ShiftId = shiftId });
-            return data.ProductionData!.Count > 0;
+            var shiftInfo = await this.GetShiftInfo(shiftId);
+            return shiftInfo != null
+                && this.ReadReportData(shiftInfo, new ShiftReportConfig { ShiftId = shiftId }).ProductionData!.Count > 0;
         }
 
         public Task<ShiftInfo> GetShiftInfo(int? shiftId = null)
