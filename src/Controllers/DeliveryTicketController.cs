@@ -103,13 +103,14 @@ namespace WELSAVAN.Sample.Controllers
                     page.Content().Element(compose => ComposeContent(compose, deliveryTicketData));
                 });
             });
-            // The PDF is first written to a file named after processId in the process working
-            // directory, then read back. Two requests for the same processId use the same path.
-            pdf.GeneratePdf($"delivery_ticket_{processId}.pdf");
+            // The PDF is first written to a new temporary file of its own, then read back, and the
+            // file is deleted when it is closed, so requests for the same processId never share it.
+            var pdfPath = Path.GetTempFileName();
+            pdf.GeneratePdf(pdfPath);
 
             // Create MemoryStream from PDF file
             var memoryStream = new MemoryStream();
-            using (var stream = new FileStream($"delivery_ticket_{processId}.pdf", FileMode.Open))
+            using (var stream = new FileStream(pdfPath, FileMode.Open, FileAccess.Read, FileShare.None, 4096, FileOptions.DeleteOnClose))
             {
                 await stream.CopyToAsync(memoryStream);
             }

@@ -22,7 +22,8 @@ public class DeliveryTicketTests : IClassFixture<TestApp>
         _app.Insert("ProductBatches", new { ProcessId = processId, Length = 150.7m, SectionName = "5x5", SectionId = 1, Pieces = 4, Weight = 10000m, Timestamp = DateTime.UtcNow, ReportedBy = "Ortega" });
         _app.Insert("ProductBatches", new { ProcessId = processId, Length = 240m, SectionName = "6x6", SectionId = 2, Pieces = 0, Weight = 0m, Timestamp = DateTime.UtcNow, ReportedBy = "Ortega" });
 
-        var response = await _app.CreateClient().GetAsync($"/delivery-ticket/{processId}");
+        var client = _app.CreateClient();
+        var response = await client.GetAsync($"/delivery-ticket/{processId}");
 
         Assert.Equal("application/pdf", response.Content.Headers.ContentType?.MediaType);
         var text = TestApp.PdfText(await response.Content.ReadAsByteArrayAsync());
@@ -32,6 +33,13 @@ public class DeliveryTicketTests : IClassFixture<TestApp>
         Assert.Contains("TAP TIME 01:30 PM", text);
         Assert.Contains("12'6\" 4 5x5 10000.00 2500.00", text);
         Assert.Contains("20'0\" 0 6x6 0.00 N/A", text);
+
+        // Requests for the same ticket at once, as from a double click, each get the whole ticket.
+        var responses = await Task.WhenAll(Enumerable.Range(0, 8).Select(_ => client.GetAsync($"/delivery-ticket/{processId}")));
+        foreach (var concurrent in responses)
+        {
+            Assert.Contains("Heat No: 1D4711", TestApp.PdfText(await concurrent.Content.ReadAsByteArrayAsync()));
+        }
     }
 
     [Fact]
