@@ -21,7 +21,7 @@ public static class MarkdownHelper
         RenderBlocks(text, document, color, fontSize);
     }
 
-    private static void RenderBlocks(TextDescriptor text, Markdig.Syntax.MarkdownDocument document, string color, int fontSize)
+    private static void RenderBlocks(TextDescriptor text, Markdig.Syntax.ContainerBlock document, string color, int fontSize)
     {
         foreach (var block in document)
         {
@@ -63,9 +63,15 @@ public static class MarkdownHelper
                     break;
 
                 default:
-                    // Any other block type (code block, quote, table) is written as the text of
-                    // its ToString result, with no line break added after it.
-                    text.Span(block.ToString() ?? "").FontSize(fontSize).FontColor(color);
+                    // Any other leaf block (code block, thematic break) is written as its source
+                    // lines, and any other container (quote) renders the blocks it holds.
+                    if (block is Markdig.Syntax.LeafBlock leaf)
+                    {
+                        text.Span(leaf.Lines.ToString()).FontSize(fontSize).FontColor(color);
+                        text.Span("\n").FontSize(fontSize);
+                    }
+                    else if (block is Markdig.Syntax.ContainerBlock container)
+                        RenderBlocks(text, container, color, fontSize);
                     break;
             }
         }

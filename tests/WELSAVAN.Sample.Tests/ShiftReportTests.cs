@@ -82,7 +82,8 @@ public class ShiftReportTests : IClassFixture<TestApp>
     [Fact]
     public async Task Pdf_by_date_and_shift_holds_every_section()
     {
-        SeedShift(new DateTime(2026, 1, 20));
+        var shiftId = SeedShift(new DateTime(2026, 1, 20));
+        _app.Insert("Logbook", new { ShiftId = shiftId, Asset = "Caster", Title = "Notes", Content = "> Mold level\n\n```\nvalve 3 open\n```\n\n---\n\nAfter break", Author = "Lee" });
 
         var response = await _client.GetAsync("/api/shift-reports/pdf/20260120/1");
 
@@ -100,6 +101,8 @@ public class ShiftReportTests : IClassFixture<TestApp>
         Assert.Contains("1H100 A36 A572 2 C 0.31 > 0.29", text);
         Assert.Contains("Tundish change", text);
         Assert.Contains("EAF 1 Roof leak Water on roof Ruiz", text);
+        // Quotes, code blocks and thematic breaks show their content, not the name of their type.
+        Assert.Contains("Caster Notes Mold level Lee valve 3 open After break", text);
         using var document = PdfDocument.Open(pdf);
         Assert.Contains(document.GetPages(), page => page.GetImages().Any());
     }
