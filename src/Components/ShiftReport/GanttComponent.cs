@@ -84,7 +84,7 @@ public class GanttComponent : IComponent
             canvas.Clear(SKColors.White);
 
             // Paint for grid lines
-            var gridLinePaint = new SKPaint
+            using var gridLinePaint = new SKPaint
             {
                 Color = new SKColor(200, 200, 200),
                 StrokeWidth = 1,
@@ -152,7 +152,7 @@ public class GanttComponent : IComponent
             }
 
             // Create a paint for horizontal division lines (also used below each group)
-            var divisionLinePaint = new SKPaint
+            using var divisionLinePaint = new SKPaint
             {
                 Color = SKColors.Gray,
                 StrokeWidth = 1,
@@ -314,7 +314,7 @@ public class GanttComponent : IComponent
                     // gets square corners on that side.
                     bool openLeft = process.Start < _shiftStart;
                     bool openRight = process.End > _shiftEnd;
-                    var rrect = CreateRoundedRectPath(bar, 5, openLeft, openRight);
+                    using var rrect = CreateRoundedRectPath(bar, 5, openLeft, openRight);
 
                     // Fill the bar with its color.
                     using (var pathPaint = new SKPaint { Color = originalColor, IsAntialias = true })
@@ -332,10 +332,11 @@ public class GanttComponent : IComponent
                     }) 
                     {
                         // For an open edge, offset that side inward so the stroke is lost.
-                        var rrectForStroke = CreateRoundedRectPath(bar, 5, openLeft, openRight);
-                        // With an open side, the stroke path is intersected with a rect that is
-                        // 2px narrower on that side, the stroke width, so the cut edge shows no
-                        // border line.
+                        using var rrectForStroke = CreateRoundedRectPath(bar, 5, openLeft, openRight);
+                        // With an open side, the stroke is clipped to a rect that is 2px narrower
+                        // on that side, the stroke width, so the cut edge shows no border line.
+                        // The clip is restored when this block ends.
+                        using var restoreClip = new SKAutoCanvasRestore(canvas);
                         if (openLeft || openRight)
                         {
                             // Shrink horizontally by the stroke width on the open sides.
@@ -345,10 +346,10 @@ public class GanttComponent : IComponent
                                 openRight ? bar.Right - 2f : bar.Right,
                                 bar.Bottom);
 
-                            // Clip the stroke path so it stays inside the visible region.
-                            var clipPath = new SKPath();
+                            // Clip the stroke so it stays inside the visible region.
+                            using var clipPath = new SKPath();
                             clipPath.AddRect(clipRect);
-                            rrectForStroke.Op(clipPath, SKPathOp.Intersect);
+                            canvas.ClipPath(clipPath);
                         }
                         canvas.DrawPath(rrectForStroke, strokePaint);
                     }
@@ -416,14 +417,15 @@ public class GanttComponent : IComponent
                         bool subOpenLeft = subEvent.Start < _shiftStart && subEvent.EventCode == "D";
                         bool subOpenRight = subEvent.End > _shiftEnd && subEvent.EventCode == "D";
                         var subRect = new SKRect(subXStart, rectTop, subXEnd, rectBottom);
-                        var subPath = CreateRoundedRectPath(subRect, radius, subOpenLeft, subOpenRight);
+                        using var subPath = CreateRoundedRectPath(subRect, radius, subOpenLeft, subOpenRight);
                         using (var subPaint = new SKPaint { Color = subColor, IsAntialias = true })
                         {
                             canvas.DrawPath(subPath, subPaint);
                             using (var subStrokePaint = new SKPaint { Color = SKColors.Gray, IsAntialias = true, Style = SKPaintStyle.Stroke, StrokeWidth = 1 })
                             {
                                 // For an open edge, offset that side inward so the stroke is lost.
-                                var rrectForStroke = CreateRoundedRectPath(subRect, radius, subOpenLeft, subOpenRight);
+                                using var rrectForStroke = CreateRoundedRectPath(subRect, radius, subOpenLeft, subOpenRight);
+                                using var restoreClip = new SKAutoCanvasRestore(canvas);
                                 if (subOpenLeft || subOpenRight)
                                 {
                                     var clipRect = new SKRect(
@@ -431,9 +433,9 @@ public class GanttComponent : IComponent
                                         subRect.Top,
                                         subOpenRight ? subRect.Right - 2f : subRect.Right,
                                         subRect.Bottom);
-                                    var clipPath = new SKPath();
+                                    using var clipPath = new SKPath();
                                     clipPath.AddRect(clipRect);
-                                    rrectForStroke.Op(clipPath, SKPathOp.Intersect);
+                                    canvas.ClipPath(clipPath);
                                 }
                                 canvas.DrawPath(rrectForStroke, subStrokePaint);
                             }
@@ -500,7 +502,8 @@ public class GanttComponent : IComponent
     private enum Corner { TopLeft, TopRight, BottomLeft, BottomRight, Center }
     private static void DrawTextInsideBar(string text, SKRect barRect, Corner corner, SKCanvas canvas, SKFont? skFont = null, SKPaint? skPaint = null, float fontSize = 14)
     {
-        // If no font or paint is given, a new one is made for each call.
+        // If no font or paint is given, a new one is made for each call and disposed at its end.
+        bool ownsFont = skFont == null, ownsPaint = skPaint == null;
         skFont ??= new SKFont { Size = fontSize, Edging = SKFontEdging.SubpixelAntialias, Typeface = SKTypeface.FromFamilyName("Roboto") };
         skPaint ??= new SKPaint { Color = SKColors.Black, IsAntialias = true };
         float textWidth = skFont.MeasureText(text, skPaint);
@@ -535,6 +538,8 @@ public class GanttComponent : IComponent
                 break;
         }
         canvas.DrawText(text, x, y, skFont, skPaint);
+        if (ownsFont) skFont.Dispose();
+        if (ownsPaint) skPaint.Dispose();
     }
     private IEnumerable<IGrouping<int, ProcessData>> GetAllAssetGroups()
     {
