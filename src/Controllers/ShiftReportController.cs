@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Primitives;
 using Microsoft.Extensions.Logging;
+using Microsoft.Net.Http.Headers;
 using QuestPDF.Fluent;
 using WELSAVAN.Core.API.Services;
 using WELSAVAN.Core.API.Models;
@@ -83,7 +84,10 @@ namespace WELSAVAN.Sample.Controllers
                 // Filename matches preview page naming
                 var fileName = $"Shift Report - {TimeZoneInfo.ConvertTimeFromUtc(data.ShiftInfo.CurrentStart, EstTimeZone):MM-dd-yyyy} {data.ShiftInfo.CurrentShift}-{data.ShiftInfo.CurrentCrew}.pdf";
                 // Inline to enable native iframe preview; server headers override blob content-disposition
-                this.Response.Headers["Content-Disposition"] = new StringValues($"inline; filename={fileName}");
+                // Quoted, with a UTF-8 filename* for non-ASCII shift or crew text.
+                var contentDisposition = new ContentDispositionHeaderValue("inline");
+                contentDisposition.SetHttpFileName(fileName);
+                this.Response.Headers["Content-Disposition"] = new StringValues(contentDisposition.ToString());
                 // ToArray copies the bytes, so disposing the stream when the method exits does not
                 // affect the response.
                 return File(memoryStream.ToArray(), "application/pdf");

@@ -88,7 +88,7 @@ public class ShiftReportTests : IClassFixture<TestApp>
         var response = await _client.GetAsync("/api/shift-reports/pdf/20260120/1");
 
         Assert.Equal("application/pdf", response.Content.Headers.ContentType?.MediaType);
-        Assert.Equal("inline; filename=Shift Report - 01-20-2026 Day-A.pdf", response.Content.Headers.NonValidated["Content-Disposition"].ToString());
+        Assert.Equal(("inline", "Shift Report - 01-20-2026 Day-A.pdf"), (response.Content.Headers.ContentDisposition?.DispositionType, response.Content.Headers.ContentDisposition?.FileNameStar));
         var pdf = await response.Content.ReadAsByteArrayAsync();
         var text = TestApp.PdfText(pdf);
         Assert.Contains("Day Shift | Crew A", text);
