@@ -132,13 +132,13 @@ public class GanttComponent : IComponent
                 var fontMetrics = skFont.Metrics;
                 // This is the full ascent-to-descent height, used to lift the day label one text
                 // line above the time label.
-                float textAscent = fontMetrics.Descent - fontMetrics.Ascent;
+                float textHeight = fontMetrics.Descent - fontMetrics.Ascent;
                 // Adjust the baseline of the time label by using SUB_LINE_OFFSET
                 float timeLabelBaselineY = topMargin - SUB_LINE_OFFSET;
                 // Draw day label only at day transitions or for the first header.
                 if (isFirstHeader || timelineCurrent.Day != lastDrawnDay)
                 {
-                    float dayLabelY = timeLabelBaselineY - (textAscent + 5);
+                    float dayLabelY = timeLabelBaselineY - (textHeight + 5);
                     canvas.DrawText(dayHeader, new SKPoint(x, dayLabelY), skFont, skPaint);
                     lastDrawnDay = timelineCurrent.Day;
                     isFirstHeader = false;
@@ -171,17 +171,17 @@ public class GanttComponent : IComponent
                 float rowTop = currentY + 5;
                 float rowBottom = currentY + ROW_HEIGHT * BAR_AREA_RATIO - 5; // 5px padding at bottom
                 
-                // --- Inserted LADEL logic ---
                 float subLinesTop = rowBottom + SUB_LINE_MARGIN;
                 float subLinesBottom = currentY + ROW_HEIGHT - SUB_LINE_MARGIN;
                 float subAreaHeight = subLinesBottom - subLinesTop;
                 // The factor is above 1, so this band is taller than the space between the bar
-                // area and the row bottom, and row2 comes out negative. Example: rowBottom =
-                // currentY + 64 and subLinesBottom = currentY + 115 give subAreaHeight 51,
-                // barAreaHeight 81.6, row2 -15.3, so the band starts 15.3px above subLinesTop.
-                float barAreaHeight = subAreaHeight * SUB_LINE_SPACING_FACTOR;
-                float row2 = (subAreaHeight - barAreaHeight) / 2;
-                float topy = subLinesTop + row2;
+                // area and the row bottom, and subLineBandOffset comes out negative. Example:
+                // rowBottom = currentY + 64 and subLinesBottom = currentY + 115 give subAreaHeight
+                // 51, subLineBandHeight 81.6, subLineBandOffset -15.3, so the band starts 15.3px
+                // above subLinesTop.
+                float subLineBandHeight = subAreaHeight * SUB_LINE_SPACING_FACTOR;
+                float subLineBandOffset = (subAreaHeight - subLineBandHeight) / 2;
+                float subLineBandTop = subLinesTop + subLineBandOffset;
                 int assetId = assetGroup.Key;
                 // Asset 13 has four sub-lines and the others two. This must match the largest
                 // index GetSubLineIndex returns for that asset, or an event is placed below the
@@ -189,11 +189,11 @@ public class GanttComponent : IComponent
                 int maxLines = (assetId == 13) ? 4 : 2;
                 // Sub-lines are drawn only when the asset has sub-events, but its bars are drawn
                 // either way.
-                bool hasLadel = subEventGroups.ContainsKey(assetId) && subEventGroups[assetId].Any();
-                if (hasLadel)
+                bool hasSubEvents = subEventGroups.ContainsKey(assetId) && subEventGroups[assetId].Any();
+                if (hasSubEvents)
                 {
                     // Draw maxLines equidistant lines for the sub-events.
-                    using (var ladelPaint = new SKPaint
+                    using (var subLinePaint = new SKPaint
                     {
                         Color = SKColors.Black,
                         StrokeWidth = 1,
@@ -207,8 +207,8 @@ public class GanttComponent : IComponent
                             // edges. With 2 lines the ratios are 1/3 and 2/3, with 4 lines 0.2 to
                             // 0.8.
                             float ratio = (float)i / (maxLines + 1);
-                            float lineY = topy + (ratio * barAreaHeight) + SUB_LINE_OFFSET;
-                            canvas.DrawLine(chartStartX, lineY, imageWidth - chartEndSpacing, lineY, ladelPaint);
+                            float lineY = subLineBandTop + (ratio * subLineBandHeight) + SUB_LINE_OFFSET;
+                            canvas.DrawLine(chartStartX, lineY, imageWidth - chartEndSpacing, lineY, subLinePaint);
                         }
                     }
                 }
@@ -294,7 +294,7 @@ public class GanttComponent : IComponent
                     float barWidth = bar.Width;
 
                     // Determine bar color from HeatName.
-                    SKColor originalColor = SKColors.LightGray;
+                    SKColor barColor = SKColors.LightGray;
                     if (!string.IsNullOrEmpty(process.HeatName))
                     {
                         // Only the first character of HeatName picks the colour; "1" and "2" match
@@ -302,10 +302,10 @@ public class GanttComponent : IComponent
                         switch (process.HeatName[0])
                         {
                             case '1':
-                                originalColor = SKColor.Parse("#dae8fc");
+                                barColor = SKColor.Parse("#dae8fc");
                                 break;
                             case '2':
-                                originalColor = SKColor.Parse("#d5e8d4");
+                                barColor = SKColor.Parse("#d5e8d4");
                                 break;
                         }
                     }
@@ -317,7 +317,7 @@ public class GanttComponent : IComponent
                     using var rrect = CreateRoundedRectPath(bar, 5, openLeft, openRight);
 
                     // Fill the bar with its color.
-                    using (var pathPaint = new SKPaint { Color = originalColor, IsAntialias = true })
+                    using (var pathPaint = new SKPaint { Color = barColor, IsAntialias = true })
                     {
                         canvas.DrawPath(rrect, pathPaint);
                     }
@@ -393,7 +393,7 @@ public class GanttComponent : IComponent
                         if (subLineIndex < 1)
                             continue; // event not rendered on a sub line
                         // Compute the y coordinate of this sub‐line.
-                        float lineY = topy + ((float)subLineIndex / (maxLines + 1)) * barAreaHeight + SUB_LINE_OFFSET;
+                        float lineY = subLineBandTop + ((float)subLineIndex / (maxLines + 1)) * subLineBandHeight + SUB_LINE_OFFSET;
                         float rectHalf = SUB_EVENT_HEIGHT / 2f;
                         float rectTop = lineY - rectHalf;
                         float rectBottom = lineY + rectHalf;
@@ -456,7 +456,6 @@ public class GanttComponent : IComponent
             }
         }
     }
-    // Helper function for LADEL
     private static int GetSubLineIndex(string eventCode, int assetId)
     {
         if (assetId == 13)
