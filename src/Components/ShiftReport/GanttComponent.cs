@@ -291,7 +291,6 @@ public class GanttComponent : IComponent
                     if (barXEnd <= barXStart) continue;
 
                     var bar = new SKRect(barXStart, rowTop, barXEnd, rowBottom);
-                    float barWidth = bar.Width;
 
                     // Determine bar color from HeatName.
                     SKColor barColor = SKColors.LightGray;
@@ -331,8 +330,6 @@ public class GanttComponent : IComponent
                         StrokeWidth = 2 
                     }) 
                     {
-                        // For an open edge, offset that side inward so the stroke is lost.
-                        using var rrectForStroke = CreateRoundedRectPath(bar, 5, openLeft, openRight);
                         // With an open side, the stroke is clipped to a rect that is 2px narrower
                         // on that side, the stroke width, so the cut edge shows no border line.
                         // The clip is restored when this block ends.
@@ -351,7 +348,7 @@ public class GanttComponent : IComponent
                             clipPath.AddRect(clipRect);
                             canvas.ClipPath(clipPath);
                         }
-                        canvas.DrawPath(rrectForStroke, strokePaint);
+                        canvas.DrawPath(rrect, strokePaint);
                     }
 
                     // Draw text inside the bar.
@@ -367,7 +364,7 @@ public class GanttComponent : IComponent
                         DrawTextInsideBar(primaryText, bar, Corner.Center, canvas, skFont: centerFont, skPaint: textPaint, fontSize: 14);
                         // The corner labels are drawn only on bars wider than 80px; narrower bars
                         // show just the centre label.
-                        if (barWidth > MIN_BAR_WIDTH_FOR_CORNERS)
+                        if (bar.Width > MIN_BAR_WIDTH_FOR_CORNERS)
                         {
                             if (!string.IsNullOrEmpty(process.LadleName))
                                 DrawTextInsideBar(process.LadleName, bar, Corner.TopLeft, canvas, fontSize: 14);
@@ -423,8 +420,6 @@ public class GanttComponent : IComponent
                             canvas.DrawPath(subPath, subPaint);
                             using (var subStrokePaint = new SKPaint { Color = SKColors.Gray, IsAntialias = true, Style = SKPaintStyle.Stroke, StrokeWidth = 1 })
                             {
-                                // For an open edge, offset that side inward so the stroke is lost.
-                                using var rrectForStroke = CreateRoundedRectPath(subRect, radius, subOpenLeft, subOpenRight);
                                 using var restoreClip = new SKAutoCanvasRestore(canvas);
                                 if (subOpenLeft || subOpenRight)
                                 {
@@ -437,7 +432,7 @@ public class GanttComponent : IComponent
                                     clipPath.AddRect(clipRect);
                                     canvas.ClipPath(clipPath);
                                 }
-                                canvas.DrawPath(rrectForStroke, subStrokePaint);
+                                canvas.DrawPath(subPath, subStrokePaint);
                             }
                         }
                     }
@@ -451,8 +446,7 @@ public class GanttComponent : IComponent
             using (var image = SKImage.FromBitmap(bitmap))
             using (var data = image.Encode(SKEncodedImageFormat.Png, 100))
             {
-                byte[] imageBytes = data.ToArray();
-                container.Image(imageBytes);
+                container.Image(data.ToArray());
             }
         }
     }
@@ -530,10 +524,8 @@ public class GanttComponent : IComponent
                 y = barRect.Bottom - 5 - fontMetrics.Descent;
                 break;
             case Corner.Center:
-                float centerX = barRect.Left + (barRect.Width - textWidth) / 2;
-                float centerY = barRect.Top + (barRect.Height + textHeight) / 2 - fontMetrics.Descent;
-                x = centerX;
-                y = centerY;
+                x = barRect.Left + (barRect.Width - textWidth) / 2;
+                y = barRect.Top + (barRect.Height + textHeight) / 2 - fontMetrics.Descent;
                 break;
         }
         canvas.DrawText(text, x, y, skFont, skPaint);
