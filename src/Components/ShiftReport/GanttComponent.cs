@@ -69,9 +69,7 @@ public class GanttComponent : IComponent
         float imageWidth = 1400;
         float chartStartX = 200;
         float chartEndSpacing = 50;
-        // The top margin reuses the 80px bar-width threshold as its value; changing that constant
-        // also moves the header area.
-        float topMargin = MIN_BAR_WIDTH_FOR_CORNERS;
+        float topMargin = 80;
         float bottomMargin = 50;
         int numAssets = sortedAssetGroups.Count;
         // Height uses rows + spacing between groups (ROW_HEIGHT + ROW_SPACING).
@@ -133,8 +131,8 @@ public class GanttComponent : IComponent
                 // This is the full ascent-to-descent height, used to lift the day label one text
                 // line above the time label.
                 float textHeight = fontMetrics.Descent - fontMetrics.Ascent;
-                // Adjust the baseline of the time label by using SUB_LINE_OFFSET
-                float timeLabelBaselineY = topMargin - SUB_LINE_OFFSET;
+                // The time labels sit 10px above the chart.
+                float timeLabelBaselineY = topMargin - 10;
                 // Draw day label only at day transitions or for the first header.
                 if (isFirstHeader || timelineCurrent.Day != lastDrawnDay)
                 {
@@ -214,7 +212,7 @@ public class GanttComponent : IComponent
                 }
                 
                 // Draw the outer square
-                float squareLeft = SUB_LINE_OFFSET;
+                float squareLeft = 10;
                 // The square is ROW_HEIGHT tall but starts 20px down, so it reaches 20px into the
                 // ROW_SPACING gap below the row.
                 float squareTop = currentY + 20;
