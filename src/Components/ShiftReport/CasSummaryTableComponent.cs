@@ -61,7 +61,7 @@ namespace WELSAVAN.Sample.Components.ShiftReport
                                 .Text("CAS Summary")
                                 .FontSize(8)
                                 .Bold()
-                                .FontColor("#000000")
+                                .FontColor(HeaderTextColor)
                                 .AlignCenter();
                         });
 

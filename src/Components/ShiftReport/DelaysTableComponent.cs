@@ -80,7 +80,7 @@ namespace WELSAVAN.Sample.Components.ShiftReport
                                 .Text("Top 5 Delays")
                                 .FontSize(11)
                                 .Bold()
-                                .FontColor("#000000")
+                                .FontColor(HeaderTextColor)
                                 .AlignCenter();
                         });
 
@@ -100,7 +100,7 @@ namespace WELSAVAN.Sample.Components.ShiftReport
                                     .Padding(5, Unit.Point)
                                     .Text(label)
                                     .FontSize(11)
-                                    .FontColor("#000000")
+                                    .FontColor(HeaderTextColor)
                                     .Medium()
                                     .AlignCenter();
 

@@ -34,12 +34,12 @@ public class EafSummaryTableComponent : IComponent
 
     public void Compose(IContainer container)
     {
-        container.Shrink().Border(1).BorderColor("#E0E0E0").Column(column =>
+        container.Shrink().Border(1).BorderColor(BorderColor).Column(column =>
         {
             column.Item().BorderBottom(1).BorderColor(BorderColor).Padding(2).Row(row =>
             {
                 row.RelativeItem().Text("EAF Summary")
-                    .FontSize(8).Bold().FontColor("#000000").AlignCenter();
+                    .FontSize(8).Bold().FontColor(HeaderTextColor).AlignCenter();
             });
 
             column.Item().Table(table =>

@@ -113,7 +113,7 @@ public class HeatsTableComponent : IComponent
         container
             .Shrink()
             .Border(1)
-            .BorderColor("#E0E0E0")
+            .BorderColor(BorderColor)
             .Column(column =>
             {
                 // The title bar spans the full width above the table, so it stays outside the
@@ -128,7 +128,7 @@ public class HeatsTableComponent : IComponent
                             .Text("Heats")
                             .FontSize(11)
                             .Bold()
-                            .FontColor("#000000")
+                            .FontColor(HeaderTextColor)
                             .AlignCenter();
                     });
 

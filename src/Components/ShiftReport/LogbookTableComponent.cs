@@ -52,7 +52,7 @@ namespace WELSAVAN.Sample.Components.ShiftReport
                         row.RelativeItem().Text("Logbook")
                             .FontSize(11)
                             .Bold()
-                            .FontColor("#000000")
+                            .FontColor(HeaderTextColor)
                             .AlignCenter();
                     });
 

@@ -54,7 +54,7 @@ namespace WELSAVAN.Sample.Components.ShiftReport
                         row.RelativeItem().Text("Missed Chemistries")
                             .FontSize(11)
                             .Bold()
-                            .FontColor("#000000")
+                            .FontColor(HeaderTextColor)
                             .AlignCenter();
                     });
 

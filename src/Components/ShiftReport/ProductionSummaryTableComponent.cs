@@ -55,7 +55,7 @@ namespace WELSAVAN.Sample.Components.ShiftReport
                             .Text("Production Summary")
                             .FontSize(11)
                             .Bold()
-                            .FontColor("#000000")
+                            .FontColor(HeaderTextColor)
                             .AlignCenter();
                     });
 

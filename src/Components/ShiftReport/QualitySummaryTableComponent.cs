@@ -49,7 +49,7 @@ namespace WELSAVAN.Sample.Components.ShiftReport
                             .Text("Quality Summary")
                             .FontSize(8)
                             .Bold()
-                            .FontColor("#000000")
+                            .FontColor(HeaderTextColor)
                             .AlignCenter();
                     });
 
