@@ -120,7 +120,7 @@ public static class MarkdownHelper
 
                 // Both soft and hard line breaks become a newline, so single line wraps in the
                 // source are kept in the PDF.
-                case LineBreakInline linkBreakInline:
+                case LineBreakInline:
                     text.Span("\n").FontSize(fontSize);
                     break;
             }
