@@ -21,9 +21,9 @@ public static class MarkdownHelper
         RenderBlocks(text, document, color, fontSize);
     }
 
-    private static void RenderBlocks(TextDescriptor text, Markdig.Syntax.ContainerBlock document, string color, int fontSize)
+    private static void RenderBlocks(TextDescriptor text, Markdig.Syntax.ContainerBlock blocks, string color, int fontSize)
     {
-        foreach (var block in document)
+        foreach (var block in blocks)
         {
             switch (block)
             {

@@ -311,12 +311,12 @@ public class GanttComponent : IComponent
                     // gets square corners on that side.
                     bool openLeft = process.Start < _shiftStart;
                     bool openRight = process.End > _shiftEnd;
-                    using var rrect = CreateRoundedRectPath(bar, 5, openLeft, openRight);
+                    using var barPath = CreateRoundedRectPath(bar, 5, openLeft, openRight);
 
                     // Fill the bar with its color.
                     using (var pathPaint = new SKPaint { Color = barColor, IsAntialias = true })
                     {
-                        canvas.DrawPath(rrect, pathPaint);
+                        canvas.DrawPath(barPath, pathPaint);
                     }
 
                     // Draw the border.
@@ -346,7 +346,7 @@ public class GanttComponent : IComponent
                             clipPath.AddRect(clipRect);
                             canvas.ClipPath(clipPath);
                         }
-                        canvas.DrawPath(rrect, strokePaint);
+                        canvas.DrawPath(barPath, strokePaint);
                     }
 
                     // Draw text inside the bar.
