@@ -178,7 +178,8 @@ namespace WELSAVAN.Sample.Controllers
                 this._logger.LogError(ex, "Error validating shift report for ShiftId: {ShiftId}", shiftId);
                 return StatusCode(500, "An error occurred while validating the shift report. Please try again or contact support if the problem persists.");
             }
-        }    }
+        }
+    }
 
     /// <summary>
     /// This type in the controllers namespace takes precedence over

@@ -23,7 +23,7 @@ public class GanttComponent : IComponent
     private const float ASSET_SQUARE_SIZE = ROW_HEIGHT;
 
     private const float SUB_LINE_MARGIN = 0f;
-    // Increase the spacing: the factor determines how far apart the two sub‐lines are.
+    // The factor determines how far apart the sub‐lines are.
     private const float SUB_LINE_SPACING_FACTOR = 1.6f;
     // For H and D, draw a centered rectangle of fixed height 9.
     private const float SUB_EVENT_HEIGHT = 9f;
@@ -378,7 +378,7 @@ public class GanttComponent : IComponent
                     }
                 }
 
-                // Now, always render sub‐events from the sub gantt data.
+                // Render the sub‐events of this asset on their sub-lines.
                 if (subEventGroups.TryGetValue(assetId, out var events))
                 {
                     foreach (var subEvent in events)
