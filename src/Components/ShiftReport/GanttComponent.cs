@@ -328,25 +328,7 @@ public class GanttComponent : IComponent
                         StrokeWidth = 2 
                     }) 
                     {
-                        // With an open side, the stroke is clipped to a rect that is 2px narrower
-                        // on that side, the stroke width, so the cut edge shows no border line.
-                        // The clip is restored when this block ends.
-                        using var restoreClip = new SKAutoCanvasRestore(canvas);
-                        if (openLeft || openRight)
-                        {
-                            // Shrink horizontally by the stroke width on the open sides.
-                            var clipRect = new SKRect(
-                                openLeft ? bar.Left + 2f : bar.Left,
-                                bar.Top,
-                                openRight ? bar.Right - 2f : bar.Right,
-                                bar.Bottom);
-
-                            // Clip the stroke so it stays inside the visible region.
-                            using var clipPath = new SKPath();
-                            clipPath.AddRect(clipRect);
-                            canvas.ClipPath(clipPath);
-                        }
-                        canvas.DrawPath(barPath, strokePaint);
+                        DrawBorder(canvas, barPath, bar, openLeft, openRight, strokePaint);
                     }
 
                     // Draw text inside the bar.
@@ -418,19 +400,7 @@ public class GanttComponent : IComponent
                             canvas.DrawPath(subPath, subPaint);
                             using (var subStrokePaint = new SKPaint { Color = SKColors.Gray, IsAntialias = true, Style = SKPaintStyle.Stroke, StrokeWidth = 1 })
                             {
-                                using var restoreClip = new SKAutoCanvasRestore(canvas);
-                                if (subOpenLeft || subOpenRight)
-                                {
-                                    var clipRect = new SKRect(
-                                        subOpenLeft ? subRect.Left + 2f : subRect.Left,
-                                        subRect.Top,
-                                        subOpenRight ? subRect.Right - 2f : subRect.Right,
-                                        subRect.Bottom);
-                                    using var clipPath = new SKPath();
-                                    clipPath.AddRect(clipRect);
-                                    canvas.ClipPath(clipPath);
-                                }
-                                canvas.DrawPath(subPath, subStrokePaint);
+                                DrawBorder(canvas, subPath, subRect, subOpenLeft, subOpenRight, subStrokePaint);
                             }
                         }
                     }
@@ -489,6 +459,27 @@ public class GanttComponent : IComponent
         var path = new SKPath();
         path.AddRoundRect(rrect, SKPathDirection.Clockwise);
         return path;
+    }
+    // With an open side, the stroke is clipped to a rect that is 2px narrower on that side, the
+    // bar's stroke width, so the cut edge shows no border line. The clip is restored at the end.
+    private static void DrawBorder(SKCanvas canvas, SKPath path, SKRect rect, bool openLeft, bool openRight, SKPaint strokePaint)
+    {
+        using var restoreClip = new SKAutoCanvasRestore(canvas);
+        if (openLeft || openRight)
+        {
+            // Shrink horizontally by the stroke width on the open sides.
+            var clipRect = new SKRect(
+                openLeft ? rect.Left + 2f : rect.Left,
+                rect.Top,
+                openRight ? rect.Right - 2f : rect.Right,
+                rect.Bottom);
+
+            // Clip the stroke so it stays inside the visible region.
+            using var clipPath = new SKPath();
+            clipPath.AddRect(clipRect);
+            canvas.ClipPath(clipPath);
+        }
+        canvas.DrawPath(path, strokePaint);
     }
     private enum Corner { TopLeft, TopRight, BottomLeft, BottomRight, Center }
     private static void DrawTextInsideBar(string text, SKRect barRect, Corner corner, SKCanvas canvas, SKFont? skFont = null, SKPaint? skPaint = null, float fontSize = 14)
